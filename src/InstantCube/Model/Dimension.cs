@@ -4,7 +4,9 @@
  * required child elements into public fields, which other model classes read when naming and
  * typing columns and when connecting.
  */
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml.Linq;
 
 namespace JaldeDor.InstantCube.Model
@@ -26,6 +28,109 @@ namespace JaldeDor.InstantCube.Model
                 // A repeated dimension ID throws ArgumentException.
                 base.Add(dimension.ID, dimension);
             }
+        }
+    }
+
+    /// <summary>
+    /// A regular dimension: a table named by the DimPrefix and its ID whose primary key is a
+    /// surrogate key numbered by the database, followed by its attributes' key, name and value
+    /// columns and, for a parent-child hierarchy, the parent key column. Each values row fills the
+    /// columns of InsertFieldNames in order.
+    /// </summary>
+    public class Dimension
+    {
+        protected Project project;
+        public string ID { get; set; }
+        public string DefaultMember { get; set; }
+        public Dictionary<string, Attribute> Attributes { get; set; }
+        public Hierarchies Hierarchies { get; set; }
+        public Values Values { get; set; }
+
+        public Dimension(XElement srcNode, Project project)
+        {
+            try
+            {
+                this.project = project;
+                ID = srcNode.Attribute("id").Value;
+                DefaultMember = srcNode.Attribute("defaultMember").SafeValue();
+
+                Attributes = new Dictionary<string, Attribute>();
+                foreach (Attribute attribute in ReadAttributes(srcNode))
+                    Attributes.Add(attribute.ID, attribute);
+
+                Hierarchies = new Hierarchies(srcNode.Element("hierarchies"));
+                Values = new Values(srcNode.Element("values"));
+            }
+            catch (ModelErrorException ex)
+            {
+                throw new ModelErrorException(this, ex);
+            }
+            catch (Exception ex)
+            {
+                throw new ModelErrorException(this, ex.Message);
+            }
+        }
+
+        protected virtual IEnumerable<Attribute> ReadAttributes(XElement srcNode)
+        {
+            return srcNode.Element("attributes").Elements("attribute").Select(node => new Attribute(node, project));
+        }
+
+        public virtual IEnumerable<string> InsertFieldNames
+        {
+            // Every column but the surrogate key, which the database numbers.
+            get { return GetFields().Skip(1).Select(fieldInfo => fieldInfo.ID); }
+        }
+
+        public string GetTableName()
+        {
+            return project.Namings.DimPrefix + ID;
+        }
+
+        public virtual string GetPrimaryKey()
+        {
+            return ID + project.Namings.SurrogateKeySuffix;
+        }
+
+        public virtual string GetKeyAttribute()
+        {
+            return GetPrimaryKey();
+        }
+
+        public Attribute GetNaturalKeyAttribute()
+        {
+            Attribute attribute;
+            Attributes.TryGetValue(ID, out attribute);
+            return attribute;
+        }
+
+        public virtual IEnumerable<FieldInfo> GetFields()
+        {
+            var fields = new List<FieldInfo>();
+            fields.Add(new FieldInfo(GetPrimaryKey(), project.DefaultTypes.SurrogateKey, "IDENTITY(1,1) NOT NULL"));
+            fields.AddRange(GetAttributeFields());
+
+            Hierarchy parentChild = Hierarchies.GetParentChildHierarchy();
+            if (parentChild != null)
+                fields.Add(new FieldInfo(parentChild.GetParentKey(), project.DefaultTypes.SurrogateKey, "NULL"));
+
+            return fields;
+        }
+
+        protected IEnumerable<FieldInfo> GetAttributeFields()
+        {
+            return Attributes.Values
+                .SelectMany(attribute => new[] { attribute.Key, attribute.Name, attribute.Value })
+                .Where(part => part != null)
+                .Select(part => new FieldInfo(part.FieldName, part.FieldType, null));
+        }
+
+        public override string ToString()
+        {
+            if (ID != null)
+                return string.Format("{0}({1})", GetType().Name, ID);
+            else
+                return GetType().Name;
         }
     }
 
