@@ -18,7 +18,7 @@ namespace Microsoft.AnalysisServices
     public enum DimensionType { Regular, Time }
     public enum StorageMode { Molap }
     public enum AggregationFunction { Sum, Count, Min, Max, DistinctCount, None }
-    public enum MeasureDataType { Numeric = OleDbType.Numeric }
+    public enum MeasureDataType { Inherited, Double }
     public enum ActionType { Url, Html, Statement, DataSet, Rowset, CommandLine, Report, DrillThrough }
     public enum ActionTargetType { Cube, Cells, Set, Hierarchy, Level, DimensionMembers, HierarchyMembers, LevelMembers, AttributeMembers }
     public enum MeasureGroupAttributeType { Granularity }

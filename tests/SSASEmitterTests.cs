@@ -109,6 +109,7 @@ namespace JaldeDor.InstantCube.Tests
             Assert.Equal("FactSales.Amount", amount.Source.TableID + "." + amount.Source.ColumnID);
             Assert.Equal(OleDbType.Double, amount.Source.DataType);
             Assert.Equal(AggregationFunction.Sum, amount.AggregateFunction);
+            Assert.Equal(MeasureDataType.Double, amount.DataType);
 
             Assert.Equal(new[] { "Product", "Employee", "Date", "ShipDate" }, cube.Dimensions.Select(d => d.Name));
             Assert.Equal("Date", cube.Dimensions["ShipDate"].DimensionID);
@@ -144,7 +145,8 @@ namespace JaldeDor.InstantCube.Tests
             var dimensions = Deploy(e => e.EmitDatabase(), e => e.EmitCubes()).Cubes["Sales"].MeasureGroups["Sales"].Dimensions;
 
             Assert.Equal("Bridge", Assert.IsType<ManyToManyMeasureGroupDimension>(dimensions[0]).MeasureGroupID);
-            Assert.Equal("Product", Assert.IsType<ReferenceMeasureGroupDimension>(dimensions[1]).IntermediateCubeDimensionID);
+            var reference = Assert.IsType<ReferenceMeasureGroupDimension>(dimensions[1]);
+            Assert.Equal(new[] { "Employee", "Product" }, new[] { reference.CubeDimensionID, reference.IntermediateCubeDimensionID });
             Assert.Equal("Date", Assert.IsType<DegenerateMeasureGroupDimension>(dimensions[2]).CubeDimensionID);
             Assert.IsType<RegularMeasureGroupDimension>(dimensions[3]);
         }

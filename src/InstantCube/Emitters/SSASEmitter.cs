@@ -342,7 +342,7 @@ namespace JaldeDor.InstantCube.Emitters
             Microsoft.AnalysisServices.Measure olapMeasure = olapMeasureGroup.Measures.Add(measure.ID);
             olapMeasure.Source = new DataItem(measureGroup.GetTableName(), measure.ID);
             olapMeasure.AggregateFunction = (Microsoft.AnalysisServices.AggregationFunction)Enum.Parse(typeof(Microsoft.AnalysisServices.AggregationFunction), measure.AggregationFunction, true);
-            olapMeasure.DataType = (Microsoft.AnalysisServices.MeasureDataType)OleDbType.Numeric;
+            olapMeasure.DataType = Microsoft.AnalysisServices.MeasureDataType.Double;
             olapMeasure.Source.DataType = DetermineOleDbType(measure.Type);
         }
 
@@ -391,6 +391,7 @@ namespace JaldeDor.InstantCube.Emitters
             else if (cubeDim.RefType == CubeDimension.DimensionRefType.Indirect)
             {
                 md = new Microsoft.AnalysisServices.ReferenceMeasureGroupDimension();
+                md.CubeDimensionID = cubeDim.ID;
                 ((ReferenceMeasureGroupDimension)md).IntermediateCubeDimensionID = cubeDim.BridgeDimension;
             }
             else if (cubeDim.RefType == CubeDimension.DimensionRefType.Degenerate)
