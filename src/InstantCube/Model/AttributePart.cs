@@ -21,9 +21,9 @@ namespace JaldeDor.InstantCube.Model
         public string FieldName { get; set; }
         public string FieldType { get; set; }
 
-        public AttributePart(AttributePartType ID, string type, string attributeName, Project project)
+        public AttributePart(AttributePartType partType, string type, string attributeName, Project project)
         {
-            Init(ID, type, attributeName, project);
+            Init(partType, type, attributeName, project);
         }
 
         public AttributePart(XElement srcNode, string attributeName, Project project)
@@ -36,17 +36,17 @@ namespace JaldeDor.InstantCube.Model
             try
             {
                 // parse parttype
-                AttributePartType ID;
+                AttributePartType partType;
                 // The element's own name gives the part, matched case-insensitively, so key, Name
                 // and VALUE all parse.
-                if (!Enum.TryParse<AttributePartType>(srcNode.Name.ToString(), true, out ID))
+                if (!Enum.TryParse<AttributePartType>(srcNode.Name.ToString(), true, out partType))
                 {
                     throw new ModelErrorException(this, "AttributePart: Invalid part type");
                 }
 
                 var type = srcNode.Attribute("type").SafeValue();
 
-                Init(ID, type, attributeName, project);
+                Init(partType, type, attributeName, project);
             }
             catch (ModelErrorException e)
             {
@@ -60,14 +60,14 @@ namespace JaldeDor.InstantCube.Model
             }
         }
 
-        public void Init(AttributePartType ID, string type, string attributeName, Project project)
+        public void Init(AttributePartType partType, string type, string attributeName, Project project)
         {
-            PartType = ID;
+            PartType = partType;
 
             // Example: attribute Country with no type attribute and a KeySuffix of Key gets its
             // FieldType from DefaultTypes.Key and the FieldName CountryKey.
-            FieldType = !string.IsNullOrEmpty(type) ? type : GetDefaultType(project, ID);
-            FieldName = attributeName + GetSuffix(project, ID);
+            FieldType = !string.IsNullOrEmpty(type) ? type : GetDefaultType(project, partType);
+            FieldName = attributeName + GetSuffix(project, partType);
         }
 
         string GetDefaultType(Project project, AttributePartType partId)
