@@ -153,9 +153,9 @@ namespace JaldeDor.InstantCube.Emitters
                 {
                     EmitAttribute(dimModel, dimAS, att);
                 }
-                foreach (Hierarchy hires in dimModel.Hierarchies)
+                foreach (Hierarchy hierarchy in dimModel.Hierarchies)
                 {
-                    EmitHierarchy(dimAS, hires, dimModel);
+                    EmitHierarchy(dimAS, hierarchy, dimModel);
                 }
                 db.Dimensions.Add(dimAS);
 
@@ -204,7 +204,7 @@ namespace JaldeDor.InstantCube.Emitters
 
                 // Emit MDX for loading the cube
                 string mdxStr = EmitMDX(modelCube);
-                Command mdx = new Command(mdxStr.ToString());
+                Command mdx = new Command(mdxStr);
                 olapCube.MdxScripts.Add("MDX").Commands.Add(mdx);
 
                 // Emit Actions
@@ -415,13 +415,13 @@ namespace JaldeDor.InstantCube.Emitters
             //
             if (!hierarchy.IsParentChildHierarchy)
             {
-                Microsoft.AnalysisServices.Hierarchy hires = olapDim.Hierarchies.Add(hierarchy.Description);
+                Microsoft.AnalysisServices.Hierarchy olapHierarchy = olapDim.Hierarchies.Add(hierarchy.Description);
 
                 // Attributes that form the new hierarchy
                 foreach (string attID in hierarchy.Attributes)
                 {
                     // "level" of attribute (as implemented in AS)
-                    Microsoft.AnalysisServices.Level lev = hires.Levels.Add(attID);
+                    Microsoft.AnalysisServices.Level lev = olapHierarchy.Levels.Add(attID);
                     lev.SourceAttributeID = attID;
                 }
             }
